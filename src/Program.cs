@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Forms;
+
+namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// Shows the wizard and hands its return code to the caller as the exit code.
+        /// </summary>
+        [STAThread]
+        private static int Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            using (frmInstallProcess wizard = new frmInstallProcess())
+            {
+                wizard.ShowDialog();
+                return wizard.ReturnCode;
+            }
+        }
+    }
+}
