@@ -13,11 +13,12 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            using (frmInstallProcess wizard = new frmInstallProcess())
-            {
-                wizard.ShowDialog();
-                return wizard.ReturnCode;
-            }
+            frmInstallProcess wizard = new frmInstallProcess();
+            // After an early exit the wizard's worker thread goes on, so the process ends as soon
+            // as the window closes, before that thread can reach the closed window.
+            wizard.FormClosed += (sender, e) => Environment.Exit(wizard.ReturnCode);
+            wizard.ShowDialog();
+            return wizard.ReturnCode;
         }
     }
 }
