@@ -36,7 +36,7 @@ namespace Wrapper.Tests
             {
                 Directory.CreateDirectory(Path.Combine(Dir, folder));
             }
-            foreach (string file in Directory.GetFiles(Path.Combine(ProgramDir, "wmi")))
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "stubs", "wmi")))
             {
                 File.Copy(file, Path.Combine(Dir, "wmi", Path.GetFileName(file)));
             }
