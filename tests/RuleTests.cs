@@ -2,6 +2,7 @@ using EncryptionUILibrary.Processes;
 using IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper;
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -68,7 +69,6 @@ namespace Wrapper.Tests
         {
             using (frmSetPassword form = new frmSetPassword())
             {
-                form.Show();
                 Assert.Equal(DialogResult.None, Submit(form, "", ""));
                 Assert.Equal(DialogResult.None, Submit(form, "secret123", "secret124"));
                 Assert.Null(form.UserPassword);
@@ -81,8 +81,17 @@ namespace Wrapper.Tests
         {
             form.Controls.Find("txtPassword", true)[0].Text = password;
             form.Controls.Find("txtConfirm", true)[0].Text = confirm;
-            ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+            Click(form);
             return form.DialogResult;
+        }
+
+        /// <summary>
+        /// Clicks the window's OK button without showing it: a window left on the display would
+        /// stand in the way of the wizard's windows of the same title.
+        /// </summary>
+        private static void Click(Form form)
+        {
+            typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.Controls.Find("btnOK", true)[0], new object[] { EventArgs.Empty });
         }
 
         [Fact]
@@ -109,10 +118,9 @@ namespace Wrapper.Tests
                 form.changepwd = password => { sent = password; return reply; };
                 form.ShowPWDError = () => errorWindow;
                 form.ShowUserError = () => errorWindow;
-                form.Show();
                 form.Controls.Find("txtUser", true)[0].Text = user;
                 form.Controls.Find("txtPassword", true)[0].Text = "typed1234";
-                ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+                Click(form);
                 Assert.Equal(result, form.DialogResult);
                 Assert.Equal(code, form.ReturnCode);
                 Assert.Equal(reply == null ? null : "typed1234", sent);

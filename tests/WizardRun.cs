@@ -260,7 +260,8 @@ namespace Wrapper.Tests
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(30) || (wrapper != null && wrapper.HasExited))
                 {
-                    throw new TimeoutException("No " + what + (wrapper != null && wrapper.HasExited ? ": the wizard exited with " + wrapper.ExitCode : "") + ". Output: " + Output + "Server: " + ServerOutput);
+                    string exited = wrapper != null && wrapper.WaitForExit(0) ? ": the wizard exited with " + WaitForExit() : "";
+                    throw new TimeoutException("No " + what + exited + ". Output: " + Output + "Server: " + ServerOutput);
                 }
                 Thread.Sleep(200);
             }
