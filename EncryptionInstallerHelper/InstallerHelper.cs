@@ -82,9 +82,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         /// </summary>
         private static string GetUserProperty(string property)
         {
-            foreach (object[] user in Query(@"root\directory\LDAP", "SELECT " + property + " FROM ds_user WHERE DS_sAMAccountName = '" + Environment.UserName + "'", property))
+            foreach (object user in Query(@"root\directory\LDAP", "SELECT " + property + " FROM ds_user WHERE DS_sAMAccountName = '" + Environment.UserName + "'", property))
             {
-                return Convert.ToString(user[0]);
+                return Convert.ToString(user);
             }
             return string.Empty;
         }
@@ -104,9 +104,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         public static bool CheckHPNetWork()
         {
             string domain = ConfigurationManager.AppSettings["CompanyDNSDomain"];
-            foreach (object[] adapter in Query(CimScope, "SELECT DNSDomain FROM Win32_NetworkAdapterConfiguration WHERE IPEnabled = True", "DNSDomain"))
+            foreach (object adapter in Query(CimScope, "SELECT DNSDomain FROM Win32_NetworkAdapterConfiguration WHERE IPEnabled = True", "DNSDomain"))
             {
-                string dnsDomain = Convert.ToString(adapter[0]);
+                string dnsDomain = Convert.ToString(adapter);
                 if (string.Equals(dnsDomain, domain, StringComparison.OrdinalIgnoreCase) || dnsDomain.EndsWith("." + domain, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
@@ -120,9 +120,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         /// </summary>
         public static float GetOSVersion()
         {
-            foreach (object[] os in Query(CimScope, "SELECT Version FROM Win32_OperatingSystem", "Version"))
+            foreach (object os in Query(CimScope, "SELECT Version FROM Win32_OperatingSystem", "Version"))
             {
-                string[] parts = Convert.ToString(os[0]).Split('.');
+                string[] parts = Convert.ToString(os).Split('.');
                 return float.Parse(parts[0] + "." + parts[1], System.Globalization.CultureInfo.InvariantCulture);
             }
             return 0f;
@@ -130,9 +130,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
 
         public static int GetOSBit()
         {
-            foreach (object[] os in Query(CimScope, "SELECT OSArchitecture FROM Win32_OperatingSystem", "OSArchitecture"))
+            foreach (object os in Query(CimScope, "SELECT OSArchitecture FROM Win32_OperatingSystem", "OSArchitecture"))
             {
-                return Convert.ToString(os[0]).Contains("64") ? 64 : 32;
+                return Convert.ToString(os).Contains("64") ? 64 : 32;
             }
             return 32;
         }
@@ -144,9 +144,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
 
         public static bool IsDriverCCompressd()
         {
-            foreach (object[] disk in Query(CimScope, "SELECT Compressed FROM Win32_LogicalDisk WHERE DeviceID = 'C:'", "Compressed"))
+            foreach (object disk in Query(CimScope, "SELECT Compressed FROM Win32_LogicalDisk WHERE DeviceID = 'C:'", "Compressed"))
             {
-                return Convert.ToBoolean(disk[0]);
+                return Convert.ToBoolean(disk);
             }
             return false;
         }
@@ -157,9 +157,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         public static bool IsBIOSSupported()
         {
             List<string> makers = new List<string>(ConfigurationManager.AppSettings["SupportedBIOS"].Split(';'));
-            foreach (object[] bios in Query(CimScope, "SELECT Manufacturer FROM Win32_BIOS", "Manufacturer"))
+            foreach (object bios in Query(CimScope, "SELECT Manufacturer FROM Win32_BIOS", "Manufacturer"))
             {
-                string manufacturer = Convert.ToString(bios[0]).Trim();
+                string manufacturer = Convert.ToString(bios).Trim();
                 WriteLog("    BIOS manufacturer = " + manufacturer);
                 if (makers.Exists(m => string.Equals(m.Trim(), manufacturer, StringComparison.OrdinalIgnoreCase)))
                 {
@@ -174,9 +174,9 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         /// </summary>
         public static bool SmartDataPredictFailure(string drive)
         {
-            foreach (object[] disk in Query(@"root\WMI", "SELECT PredictFailure FROM MSStorageDriver_FailurePredictStatus", "PredictFailure"))
+            foreach (object disk in Query(@"root\WMI", "SELECT PredictFailure FROM MSStorageDriver_FailurePredictStatus", "PredictFailure"))
             {
-                if (Convert.ToBoolean(disk[0]))
+                if (Convert.ToBoolean(disk))
                 {
                     return true;
                 }
@@ -189,12 +189,12 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         /// </summary>
         public static void ClearSystemRestorePoints(string drive)
         {
-            List<object[]> volumes = Query(CimScope, "SELECT DeviceID FROM Win32_Volume WHERE DriveLetter = '" + drive.Substring(0, 2) + "'", "DeviceID");
+            List<object> volumes = Query(CimScope, "SELECT DeviceID FROM Win32_Volume WHERE DriveLetter = '" + drive.Substring(0, 2) + "'", "DeviceID");
             if (volumes.Count == 0)
             {
                 throw new InvalidOperationException("No volume was found for drive " + drive);
             }
-            string volume = Convert.ToString(volumes[0][0]).Replace(@"\", @"\\");
+            string volume = Convert.ToString(volumes[0]).Replace(@"\", @"\\");
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(CimScope, "SELECT * FROM Win32_ShadowCopy WHERE VolumeName = '" + volume + "'"))
             {
                 foreach (ManagementObject shadow in searcher.Get())
@@ -206,19 +206,19 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.EncryptionInstallerHelper
         }
 
         /// <summary>
-        /// Reads the named properties of each instance that the query finds. A failed query is
-        /// logged, keeps its error code and finds nothing.
+        /// Reads the property of each instance that the query finds. A failed query is logged,
+        /// keeps its error code and finds nothing.
         /// </summary>
-        private static List<object[]> Query(string scope, string query, params string[] properties)
+        private static List<object> Query(string scope, string query, string property)
         {
-            List<object[]> found = new List<object[]>();
+            List<object> found = new List<object>();
             try
             {
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
                 {
                     foreach (ManagementObject mo in searcher.Get())
                     {
-                        found.Add(Array.ConvertAll(properties, p => mo[p]));
+                        found.Add(mo[property]);
                     }
                 }
             }

@@ -132,6 +132,13 @@ namespace Wrapper.Tests
                 start = "--reuid=65534 --regid=65534 --clear-groups mono " + start;
             }
             wrapper = Launch(administrator ? "mono" : "setpriv", start, output);
+            string xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
+            if (!administrator && xauthority != null)
+            {
+                // A copy of the display's key that nobody may read too.
+                File.Copy(xauthority, Path.Combine(Dir, "Xauthority"));
+                wrapper.StartInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(Dir, "Xauthority");
+            }
             if (!administrator)
             {
                 Run("chmod", "-R a+rwX \"" + Dir + "\"");
@@ -233,13 +240,6 @@ namespace Wrapper.Tests
             env["MONO_IOMAP"] = "all";
             env["WMI_DATA"] = Path.Combine(Dir, "wmi");
             env["PATH"] = Path.Combine(Root, "stubs") + ":" + env["PATH"];
-            string xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
-            if (xauthority != null)
-            {
-                // A copy that nobody may read too.
-                File.Copy(xauthority, Path.Combine(Dir, "Xauthority"), true);
-                env["XAUTHORITY"] = Path.Combine(Dir, "Xauthority");
-            }
             DataReceivedEventHandler append = (s, e) => { lock (sink) sink.AppendLine(e.Data); };
             process.OutputDataReceived += append;
             process.ErrorDataReceived += append;

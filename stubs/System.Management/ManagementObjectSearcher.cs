@@ -61,11 +61,6 @@ namespace System.Management
             this.items = items;
         }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return items.GetEnumerator();
