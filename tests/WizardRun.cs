@@ -28,6 +28,7 @@ namespace Wrapper.Tests
         private readonly StringBuilder output = new StringBuilder();
         private readonly StringBuilder serverOutput = new StringBuilder();
         private Process wrapper;
+        private bool answered;
         private Process server;
 
         public WizardRun()
@@ -132,13 +133,6 @@ namespace Wrapper.Tests
                 start = "--reuid=65534 --regid=65534 --clear-groups mono " + start;
             }
             wrapper = Launch(administrator ? "mono" : "setpriv", start, output);
-            string xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
-            if (!administrator && xauthority != null)
-            {
-                // A copy of the display's key that nobody may read too.
-                File.Copy(xauthority, Path.Combine(Dir, "Xauthority"));
-                wrapper.StartInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(Dir, "Xauthority");
-            }
             if (!administrator)
             {
                 Run("chmod", "-R a+rwX \"" + Dir + "\"");
@@ -158,7 +152,25 @@ namespace Wrapper.Tests
         public void Answer(string title, params string[] keys)
         {
             string id = null;
-            WaitUntil(() => (id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n')[0].Trim()).Length > 0, "the window \"" + title + "\"");
+            Func<bool> found = () => (id = Run("xdotool", "search --name \"^" + title + "$\"").Split('\n')[0].Trim()).Length > 0;
+            try
+            {
+                WaitUntil(found, "the window \"" + title + "\"");
+            }
+            catch (TimeoutException) when (!answered && Output.Contains("Native Crash Reporting"))
+            {
+                // Mono's WinForms now and then crashes as the worker thread opens its first window;
+                // nothing has been answered yet, so the wizard is started once more.
+                answered = true;
+                lock (output)
+                {
+                    output.Clear();
+                }
+                wrapper = Launch(wrapper.StartInfo.FileName, wrapper.StartInfo.Arguments, output, wrapper.StartInfo);
+                Begin(wrapper);
+                WaitUntil(found, "the window \"" + title + "\"");
+            }
+            answered = true;
             if (keys.Length == 0)
             {
                 return;
@@ -229,10 +241,10 @@ namespace Wrapper.Tests
             Directory.Delete(Dir, true);
         }
 
-        private Process Launch(string file, string arguments, StringBuilder sink)
+        private Process Launch(string file, string arguments, StringBuilder sink, ProcessStartInfo again = null)
         {
             Process process = new Process();
-            process.StartInfo = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
+            process.StartInfo = again ?? new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
             var env = process.StartInfo.EnvironmentVariables;
             env["HOME"] = Path.Combine(Dir, "home");
             env["TMPDIR"] = Path.Combine(Dir, "tmp");
@@ -240,6 +252,13 @@ namespace Wrapper.Tests
             env["MONO_IOMAP"] = "all";
             env["WMI_DATA"] = Path.Combine(Dir, "wmi");
             env["PATH"] = Path.Combine(Root, "stubs") + ":" + env["PATH"];
+            string xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
+            if (xauthority != null)
+            {
+                // A copy that nobody may read too.
+                File.Copy(xauthority, Path.Combine(Dir, "Xauthority"), true);
+                env["XAUTHORITY"] = Path.Combine(Dir, "Xauthority");
+            }
             DataReceivedEventHandler append = (s, e) => { lock (sink) sink.AppendLine(e.Data); };
             process.OutputDataReceived += append;
             process.ErrorDataReceived += append;
