@@ -14,8 +14,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             frmInstallProcess wizard = new frmInstallProcess();
-            // After an early exit the wizard's worker thread goes on, so the process ends as soon
-            // as the window closes, before that thread can reach the closed window.
+            // The process ends with the wizard's return code as soon as its window closes.
             wizard.FormClosed += (sender, e) => Environment.Exit(wizard.ReturnCode);
             wizard.ShowDialog();
             return wizard.ReturnCode;

@@ -173,6 +173,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                         this.returncode = 100;
                         SetThisDialogResult(DialogResult.OK);
+                        return;
                     }
                 }
 
@@ -202,6 +203,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                         this.returncode = 101;
                         SetThisDialogResult(System.Windows.Forms.DialogResult.OK);
+                        return;
                     }
                 }
 
@@ -216,6 +218,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                         this.returncode = 102;
                         SetThisDialogResult(DialogResult.OK);
+                        return;
                     }
                 }
 
@@ -234,6 +237,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                         this.returncode = 103;
                         SetThisDialogResult(DialogResult.OK);
+                        return;
                     }
                 }
 
@@ -256,6 +260,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                         this.returncode = 0;
                         SetThisDialogResult(DialogResult.OK);
+                        return;
                     }
                     else
                     {
@@ -266,6 +271,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                             InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                             this.returncode = 104;
                             SetThisDialogResult(DialogResult.OK);
+                            return;
                         }
                     }
                 }
@@ -309,6 +315,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                 InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                 this.returncode = 105;
                                 SetThisDialogResult(DialogResult.OK);
+                                return;
                             }
                         }
                     }
@@ -322,11 +329,16 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
 
                 if (this.usewebportal)
                 {
-                    InstallMcAfeeClient();
+                    if (!InstallMcAfeeClient())
+                    {
+                        return;
+                    }
 
-                    EncryptionUILibrary.Processes.frmInstallFinishWithPortalNoNetwork frmnonet = new EncryptionUILibrary.Processes.frmInstallFinishWithPortalNoNetwork();
-                    frmnonet.MachineName = Environment.MachineName;
-                    frmnonet.ShowDialog();
+                    using (EncryptionUILibrary.Processes.frmInstallFinishWithPortalNoNetwork frmnonet = new EncryptionUILibrary.Processes.frmInstallFinishWithPortalNoNetwork())
+                    {
+                        frmnonet.MachineName = Environment.MachineName;
+                        frmnonet.ShowDialog();
+                    }
                     try
                     {
                         // The .url shortcut on the desktop points at the KM_EncryptionStepByStep
@@ -371,6 +383,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                     InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                     this.returncode = 0;
                     SetThisDialogResult(DialogResult.OK);
+                    return;
                 }
 
                 #endregion No Network
@@ -450,10 +463,17 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                 InstallerHelper.WriteLog("  The user's password is the default value.");
                                 InstallerHelper.WriteLog("  Ask user to type a new password to reset the password.");
 
-                                // The dialog's result is not checked here. The entered password is
-                                // used whatever button closed the form.
+                                // Cancelling the password form ends the install with code 107,
+                                // as for a new user.
                                 EncryptionUILibrary.Processes.frmSetPassword setpsd = new EncryptionUILibrary.Processes.frmSetPassword();
-                                setpsd.ShowDialog();
+                                if (setpsd.ShowDialog() != DialogResult.OK)
+                                {
+                                    InstallerHelper.WriteLog("  User canceled inputing a password.");
+                                    InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
+                                    this.returncode = 107;
+                                    SetThisDialogResult(DialogResult.OK);
+                                    return;
+                                }
 
                                 string userpwd = setpsd.UserPassword;
                                 int changeRetries = 0;
@@ -495,6 +515,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                     InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                     this.returncode = 106;
                                     SetThisDialogResult(DialogResult.OK);
+                                    return;
                                 }
                             }
                         }
@@ -566,6 +587,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                 InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                 this.returncode = 107;
                                 SetThisDialogResult(DialogResult.OK);
+                                return;
                             }
                         }
                     }
@@ -587,7 +609,10 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                     // machine steps are skipped and only the client is installed.
                     if (usewebportal)
                     {
-                        InstallMcAfeeClient();
+                        if (!InstallMcAfeeClient())
+                        {
+                            return;
+                        }
                     }
                     else
                     {
@@ -704,6 +729,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                                     InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                                     this.returncode = 108;
                                                     SetThisDialogResult(DialogResult.OK);
+                                                    return;
                                                 }
                                             }
 
@@ -765,6 +791,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                                             InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                                             this.returncode = 109;
                                                             SetThisDialogResult(DialogResult.OK);
+                                                            return;
                                                         }
                                                     }
                                                 }
@@ -897,6 +924,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                         InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                                         this.returncode = 1100;
                                         SetThisDialogResult(DialogResult.OK);
+                                        return;
                                     }
                                 }
                                 else if (demoResult == DialogResult.Cancel)
@@ -910,6 +938,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                         promptAgain = false;
                                         this.returncode = frmdemo.ReturnCode;
                                         SetThisDialogResult(DialogResult.OK);
+                                        return;
                                     }
                                     else if (frmdemo.ReturnCode == 162)
                                     {
@@ -918,6 +947,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                         promptAgain = false;
                                         this.returncode = frmdemo.ReturnCode;
                                         SetThisDialogResult(DialogResult.OK);
+                                        return;
                                     }
                                     else
                                     {
@@ -932,10 +962,15 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                 promptAgain = false;
                                 this.returncode = 110;
                                 SetThisDialogResult(DialogResult.OK);
+                                return;
                             }
                         }
-                        // The client is installed after the prompt loop ends, however it ended.
-                        InstallMcAfeeClient();
+                        // The client is installed after the prompt loop ends, unless it ended the
+                        // install.
+                        if (!InstallMcAfeeClient())
+                        {
+                            return;
+                        }
                     }
                     #endregion Normal Network process
                 }
@@ -948,7 +983,10 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                     // Local accounts cannot be registered with the service, so they always finish
                     // through the web portal.
                     this.usewebportal = true;
-                    InstallMcAfeeClient();
+                    if (!InstallMcAfeeClient())
+                    {
+                        return;
+                    }
                 }
                 #endregion Local User
 
@@ -1053,25 +1091,28 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
             InstallerHelper.WriteLog("  Finished installing the McAfee client.");
             SetProgressValue(100);
         }
-        private void InstallMcAfeeClient()
+        private bool InstallMcAfeeClient()
         {
             SetIconVisible(true);
             InstallerHelper.WriteLog("  Please wait while the PC Encryption software is installed on your PC...");
 
             // The client setup must sit in the start-up folder. Without it the install ends with
-            // code 112.
+            // code 112 and false is returned.
             if (File.Exists(Application.StartupPath + @"\hp_eepc.exe"))
             {
-                Process install = new Process();
-                install.StartInfo.FileName = Application.StartupPath + @"\hp_eepc.exe";
-                // The setup is started with no arguments.
-                install.StartInfo.Arguments = ""; //Command line switches are no longer used for the MSI
-                install.Start();
-                // This blocks until the client setup exits. It only runs on the worker thread
-                // started in Load, so the form stays responsive.
-                install.WaitForExit();
+                using (Process install = new Process())
+                {
+                    install.StartInfo.FileName = Application.StartupPath + @"\hp_eepc.exe";
+                    // The setup is started with no arguments.
+                    install.StartInfo.Arguments = ""; //Command line switches are no longer used for the MSI
+                    install.Start();
+                    // This blocks until the client setup exits. It only runs on the worker thread
+                    // started in Load, so the form stays responsive.
+                    install.WaitForExit();
 
-                ClientSetupFinished(install.ExitCode);
+                    ClientSetupFinished(install.ExitCode);
+                }
+                return true;
             }
             else
             {
@@ -1079,6 +1120,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                 InstallerHelper.WriteLog("<--- Exiting the IXVEVO Encryption Wrapper --->");
                 this.returncode = 112;
                 SetThisDialogResult(DialogResult.OK);
+                return false;
             }
         }
         #endregion
