@@ -538,7 +538,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                 // characters of the employee ID. For example, ID "123456" gives
                                 // UserGroup + "56". An ID shorter than two characters makes
                                 // Substring throw, which ends in return code 111.
-                                string sDomain = ConfigurationManager.AppSettings["UserGroup"] + empid.Substring(empid.Length - 2);
+                                string userGroup = ConfigurationManager.AppSettings["UserGroup"] + empid.Substring(empid.Length - 2);
                                 int retries = 0;
                                 string result = string.Empty;
                                 while (true)
@@ -546,7 +546,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                     try
                                     {
                                         InstallerHelper.WriteLog("  Start creating user");
-                                        result = mcservice.CreateUser(usermail, userpwd, sDomain);//If web service don't has any expection it will run this line code.otherwise it will go to catch.
+                                        result = mcservice.CreateUser(usermail, userpwd, userGroup);//If web service don't has any expection it will run this line code.otherwise it will go to catch.
                                         InstallerHelper.WriteLog("  End creating user");
                                         //break if normal, instead of continue.
                                         break;
