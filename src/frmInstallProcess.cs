@@ -344,9 +344,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         // The .url shortcut on the desktop points at the KM_EncryptionStepByStep
                         // setting. Errors creating it are logged and do not stop the install.
                         IWshRuntimeLibrary.WshShell shell = new IWshRuntimeLibrary.WshShellClass();
-                        object shcut = shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\Configure Encryption.url");
-
-                        IWshRuntimeLibrary.IWshURLShortcut urlcut = (IWshRuntimeLibrary.IWshURLShortcut)shcut;
+                        IWshRuntimeLibrary.IWshURLShortcut urlcut = (IWshRuntimeLibrary.IWshURLShortcut)shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\Configure Encryption.url");
                         urlcut.TargetPath = ConfigurationManager.AppSettings["KM_EncryptionStepByStep"];
                         urlcut.Save();
                     }
@@ -1001,9 +999,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                         try
                         {
                             IWshRuntimeLibrary.WshShell shell = new IWshRuntimeLibrary.WshShellClass();
-                            object shcut = shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\Configure Encryption.url");
-
-                            IWshRuntimeLibrary.IWshURLShortcut urlcut = (IWshRuntimeLibrary.IWshURLShortcut)shcut;
+                            IWshRuntimeLibrary.IWshURLShortcut urlcut = (IWshRuntimeLibrary.IWshURLShortcut)shell.CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\Configure Encryption.url");
                             urlcut.TargetPath = ConfigurationManager.AppSettings["KM_EncryptionStepByStep"];
                             urlcut.Save();
                         }
@@ -1135,8 +1131,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
             EncryptionUILibrary.Processes.frmDemonstrationPasswordError frm = new EncryptionUILibrary.Processes.frmDemonstrationPasswordError();
             frm.resetpwd = new EncryptionUILibrary.Processes.ResetPasswordInvoke(ResetPassword);
             frm.changepwd = new EncryptionUILibrary.Processes.ChangePasswordInvoke(SetNewPassword);
-            DialogResult dr = frm.ShowDialog();
-            return dr;
+            return frm.ShowDialog();
         }
 
         /// <summary>
@@ -1175,8 +1170,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
         {
             EncryptionUILibrary.Processes.frmDemonstrationUserError frm = new EncryptionUILibrary.Processes.frmDemonstrationUserError();
             frm.UserMail = InstallerHelper.GetUserMail().ToLower();
-            DialogResult dr = frm.ShowDialog();
-            return dr;
+            return frm.ShowDialog();
         }
 
         private string ChangePassword(string password)
