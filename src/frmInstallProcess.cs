@@ -874,8 +874,8 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
                                             {
                                                 InstallerHelper.WriteLog("    Machine is in the deployment group");
                                                 // This uses the same last-two-digits suffix as the
-                                                // user group at line 442, so machine and user land
-                                                // in matching groups.
+                                                // new user's group, so machine and user land in
+                                                // matching groups.
                                                 string machineGroup = ConfigurationManager.AppSettings["MachineGroup"] + empid.Substring(empid.Length - 2);
                                                 InstallerHelper.WriteLog("  Moving " + Environment.MachineName + " to the encryption group: " + machineGroup);
                                                 string moveResult = mcservice.MoveMachine(Environment.MachineName, machineGroup);
