@@ -38,14 +38,14 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job1_StartShowsTheWizardAndItsStatusAndExitsWithItsCode()
+        public void StartShowsTheWizardAndItsStatusAndExitsWithItsCode()
         {
             // The fixture waited for the wizard window and for its "Check for supported BIOS..." status.
             Assert.Equal(0, install.ExitCode);
         }
 
         [Fact]
-        public void Job8_ClientSetupRunsAndRestorePointsAreCleared()
+        public void ClientSetupRunsAndRestorePointsAreCleared()
         {
             Assert.Equal("McAfee Endpoint Encryption for PCs", install.Run.GetRegistry(JobTests.Client, "DisplayName"));
             Assert.DoesNotContain("ID=", File.ReadAllText(Path.Combine(install.Run.Dir, "wmi", "Win32_ShadowCopy.txt")));
@@ -53,13 +53,13 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job9_LocalUserFinishesThroughThePortal()
+        public void LocalUserFinishesThroughThePortal()
         {
             JobTests.AssertFinish(install.Run, JobTests.Portal);
         }
 
         [Fact]
-        public void Job11_EveryStepIsLoggedWithItsTime()
+        public void EveryStepIsLoggedWithItsTime()
         {
             string[] lines = install.Run.Log.TrimEnd().Split('\n');
             Assert.All(lines, line => Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d ", line));
@@ -138,7 +138,7 @@ namespace Wrapper.Tests
         [InlineData("Win32_LogicalDisk", "Compressed", "True", "Drive C: is compressed", 102)]
         [InlineData("Win32_BIOS", "Manufacturer", "Dell Inc.", "BIOS not supported", 103)]
         [InlineData("MSStorageDriver_FailurePredictStatus", "PredictFailure", "True", "Hard drive at risk", 105)]
-        public void Job2_PreInstallChecksStopWithTheirCode(string wmiClass, string property, string value, string window, int code)
+        public void PreInstallChecksStopWithTheirCode(string wmiClass, string property, string value, string window, int code)
         {
             using (WizardRun run = new WizardRun())
             {
@@ -155,7 +155,7 @@ namespace Wrapper.Tests
         [Theory]
         [InlineData("PGP Desktop 10.2", "Other disk encryption found", 104)]
         [InlineData("McAfee Endpoint Encryption for PCs", null, 0)]
-        public void Job2_InstalledDiskEncryptionStopsTheInstall(string product, string window, int code)
+        public void InstalledDiskEncryptionStopsTheInstall(string product, string window, int code)
         {
             using (WizardRun run = new WizardRun())
             {
@@ -171,7 +171,7 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job2_NotAdministratorStops()
+        public void NotAdministratorStops()
         {
             using (WizardRun run = new WizardRun())
             {
@@ -182,7 +182,7 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job3_NoCompanyNetworkInstallsAndSendsToThePortal()
+        public void NoCompanyNetworkInstallsAndSendsToThePortal()
         {
             using (WizardRun run = new WizardRun())
             {
@@ -200,7 +200,7 @@ namespace Wrapper.Tests
         [InlineData("", 0, "CreateUser(" + WizardRun.Mail + ", short, EUS_Users_78) = The password is too small", SetPassword + "t:short|Tab|t:short|Return", Portal + "|Return")]
         [InlineData("", 107, "IsUserExist(" + WizardRun.Mail + ") = False", SetPassword + "Escape")]
         [InlineData(null, 0, null, Portal + "|Return")]
-        public void Job4_NewDomainUserGetsAnAccountOrThePortal(string seed, int code, string call, params string[] steps)
+        public void NewDomainUserGetsAnAccountOrThePortal(string seed, int code, string call, params string[] steps)
         {
             using (WizardRun run = Install(seed, code, steps))
             {
@@ -215,7 +215,7 @@ namespace Wrapper.Tests
         [Theory]
         [InlineData(110, "ChangePassword(" + WizardRun.Mail + ", 12345, newsecret1) = Success", SetPassword + "t:newsecret1|Tab|t:newsecret1|Return", Prompt + "Escape")]
         [InlineData(106, "ChangePassword(" + WizardRun.Mail + ", 12345, short) = The password is too small", SetPassword + "t:short|Tab|t:short|Return")]
-        public void Job5_DefaultPasswordIsReplaced(int code, string call, params string[] steps)
+        public void DefaultPasswordIsReplaced(int code, string call, params string[] steps)
         {
             using (WizardRun run = Install("user " + WizardRun.Mail + " 12345", code, steps))
             {
@@ -225,7 +225,7 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job6_PasswordDemonstration()
+        public void PasswordDemonstration()
         {
             using (WizardRun run = Install(User, 1100, new[]
             {
@@ -250,7 +250,7 @@ namespace Wrapper.Tests
         [InlineData(";machine {m} EUS_Machines_78 " + WizardRun.Mail + " active", 109, "MachineIsCurrentlyActive({m}) = True", "PC name already active|Escape", "PC name must be unique|Return")]
         [InlineData(";machine {m} EUS_Machines_78 " + WizardRun.Mail + " active", 0, "ReprovisionMachine({m}) = Success", "PC name already active|Return", "Installation will continue|Return", Finish + "|Return")]
         [InlineData(";machine {m} EUS_Deployment - inactive", 0, "GetMachineOwner({m}) = null", Portal + "|Return")]
-        public void Job7_MachineRegistration(string machine, int code, string call, params string[] steps)
+        public void MachineRegistration(string machine, int code, string call, params string[] steps)
         {
             string[] demonstration = { Prompt + "Return", Demo + "t:" + WizardRun.Mail + "|Tab|t:oldsecret1|Return", Demonstrated };
             using (WizardRun run = Install(User + machine, code, demonstration.Concat(steps).ToArray()))
@@ -261,7 +261,7 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job8_MissingClientSetupStops()
+        public void MissingClientSetupStops()
         {
             using (WizardRun run = new WizardRun())
             {
@@ -272,7 +272,7 @@ namespace Wrapper.Tests
         }
 
         [Fact]
-        public void Job10_UnexpectedFailureIsLoggedInDebug()
+        public void UnexpectedFailureIsLoggedInDebug()
         {
             using (WizardRun run = new WizardRun())
             {
