@@ -30,7 +30,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
         private System.Text.StringBuilder sbMsg;
 
         private System.ComponentModel.IContainer components = null;
-        private ProgressBar gbInstallation;
+        private ProgressBar pbInstallation;
         private Label lblStatus;
         private Label lblMessage;
         private GroupBox gbMessage;
@@ -94,17 +94,17 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
         /// </summary>
         private void SetProgressValue(int progress)
         {
-            if (gbInstallation.InvokeRequired)
+            if (pbInstallation.InvokeRequired)
             {
                 SetIntValue method = SetProgressValue;
-                gbInstallation.Invoke(method, new object[] { progress });
+                pbInstallation.Invoke(method, new object[] { progress });
             }
             else
             {
                 // The designer sets Maximum to 170. It is reset to 100 on every update, so the
                 // values passed in (10, 20 … 100) read as percentages.
-                gbInstallation.Maximum = 100;
-                gbInstallation.Value = progress;
+                pbInstallation.Maximum = 100;
+                pbInstallation.Value = progress;
             }
         }
 
@@ -1237,7 +1237,7 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
         /// </summary>
         private void InitializeComponent()
         {
-            this.gbInstallation = new System.Windows.Forms.ProgressBar();
+            this.pbInstallation = new System.Windows.Forms.ProgressBar();
             this.lblStatus = new System.Windows.Forms.Label();
             this.lblMessage = new System.Windows.Forms.Label();
             this.gbMessage = new System.Windows.Forms.GroupBox();
@@ -1253,17 +1253,17 @@ namespace IXVEVO.EVTEDEX.EUS.Encryption.Installation.Wrapper
             // panel1
             //
             this.panel1.Controls.Add(this.gbMessage);
-            this.panel1.Controls.Add(this.gbInstallation);
+            this.panel1.Controls.Add(this.pbInstallation);
             this.panel1.Controls.Add(this.lblStatus);
             this.panel1.Controls.Add(this.lblMessage);
             //
-            // gbInstallation
+            // pbInstallation
             //
-            this.gbInstallation.Location = new System.Drawing.Point(70, 274);
-            this.gbInstallation.Maximum = 170;
-            this.gbInstallation.Name = "gbInstallation";
-            this.gbInstallation.Size = new System.Drawing.Size(520, 23);
-            this.gbInstallation.TabIndex = 20;
+            this.pbInstallation.Location = new System.Drawing.Point(70, 274);
+            this.pbInstallation.Maximum = 170;
+            this.pbInstallation.Name = "pbInstallation";
+            this.pbInstallation.Size = new System.Drawing.Size(520, 23);
+            this.pbInstallation.TabIndex = 20;
             //
             // lblStatus
             //
